@@ -148,8 +148,8 @@ namespace AutoweightClassLib
 
 
         /// <summary>
-        /// Writes one line per dictionary entry: the bone name, a comma, then the ToString text of
-        /// its vertex list. dictboneverts must already be computed, or the foreach throws
+        /// Writes one line per dictionary entry: the bone name, then its vertex numbers, all
+        /// comma-separated. dictboneverts must already be computed, or the foreach throws
         /// NullReferenceException.
         /// </summary>
         private void sendToFile(string outfile)
@@ -157,7 +157,7 @@ namespace AutoweightClassLib
             TextWriter tw = new StreamWriter(outfile);
             foreach (var kvp in dictboneverts)
             {
-                tw.WriteLine(kvp.Key.name.ToString() + "," + kvp.Value.ToString());
+                tw.WriteLine(kvp.Key.name.ToString() + "," + string.Join(",", kvp.Value));
             }
 
             tw.Close();
