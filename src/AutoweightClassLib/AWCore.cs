@@ -675,13 +675,19 @@ namespace AutoweightClassLib
                     // with inarrregions.
                     var tlist = new List<int>();
 
-                    //--- Find off the vert ID that is in region ---
+                    //--- Find the mirrored vert of each vert in region ---
                     foreach (int vertidx in inregs)
                     {
-                        // Each region id is looked up among the remaining candidates; a found
-                        // vertex is reported 1-based and removed, so it can appear in only one
-                        // region's list.
-                        var foundvert = tempverts.Find(x => x.vertID == vertidx);
+                        // Each 0-based region id indexes ArrVertices, so vertices must have been
+                        // added in id order from 0. The first remaining candidate whose absolute
+                        // per-axis offsets from the pivot match the region vertex's within inthresh
+                        // is reported 1-based and removed, so it can appear in only one region's
+                        // list.
+                        Vector3D regionpos = this.ArrVertices[vertidx].vertpos;
+                        var foundvert = tempverts.Find(x => new Vector3D(
+                            Math.Abs(regionpos.X - objectPivot.X) - Math.Abs(x.vertpos.X - objectPivot.X),
+                            Math.Abs(regionpos.Y - objectPivot.Y) - Math.Abs(x.vertpos.Y - objectPivot.Y),
+                            Math.Abs(regionpos.Z - objectPivot.Z) - Math.Abs(x.vertpos.Z - objectPivot.Z)).Length < inthresh);
                         if (foundvert != null)
                         {
                             tlist.Add(foundvert.vertID + 1);
