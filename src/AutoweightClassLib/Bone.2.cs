@@ -111,7 +111,7 @@ namespace AutoweightClassLib
         {            
             List<Bone> listTemp = new List<Bone>();
 
-            StreamReader lineReader = new StreamReader(infilename);
+            using StreamReader lineReader = new StreamReader(infilename);
             // Each line needs at least seven fields: name, then start XYZ and end XYZ, with
             // brackets, commas and semicolons all treated as separators.
             string[] separators = {"[", ",", "]", ";"};
@@ -123,15 +123,15 @@ namespace AutoweightClassLib
                     (vals[0],
                         new Vector3D
                         {
-                            X = Convert.ToDouble(vals[1].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator)),
-                            Y = Convert.ToDouble(vals[2].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator)),
-                            Z = Convert.ToDouble(vals[3].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator))
+                            X = Convert.ToDouble(vals[1].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)),
+                            Y = Convert.ToDouble(vals[2].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)),
+                            Z = Convert.ToDouble(vals[3].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator))
                         },
                         new Vector3D
                         {
-                            X = Convert.ToDouble(vals[4].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator)),
-                            Y = Convert.ToDouble(vals[5].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator)),
-                            Z = Convert.ToDouble(vals[6].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator))
+                            X = Convert.ToDouble(vals[4].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)),
+                            Y = Convert.ToDouble(vals[5].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)),
+                            Z = Convert.ToDouble(vals[6].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator))
                         },
                         vertcount
                         ));                

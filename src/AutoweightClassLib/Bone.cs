@@ -183,7 +183,7 @@ namespace AutoweightClassLib
             List<Bone> tmplistboneobj = new List<Bone>();
 
             string s;
-            StreamReader boneReader = new StreamReader(infilename);
+            using StreamReader boneReader = new StreamReader(infilename);
             string[] splitarr = { ",", "<x_>", "<y_>", "<z_>" };
             while ((s = boneReader.ReadLine()) != null)
             {
@@ -196,14 +196,14 @@ namespace AutoweightClassLib
 
                 // Convert Point position
                 Vector3D tmpstartpos = new Vector3D();
-                tmpstartpos.X = Convert.ToDouble(temarrstr[1].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator));
-                tmpstartpos.Y = Convert.ToDouble(temarrstr[2].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator));
-                tmpstartpos.Z = Convert.ToDouble(temarrstr[3].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator));
+                tmpstartpos.X = Convert.ToDouble(temarrstr[1].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
+                tmpstartpos.Y = Convert.ToDouble(temarrstr[2].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
+                tmpstartpos.Z = Convert.ToDouble(temarrstr[3].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
 
                 Vector3D tmpendpos = new Vector3D();
-                tmpendpos.X = Convert.ToDouble(temarrstr[4].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator));
-                tmpendpos.Y = Convert.ToDouble(temarrstr[5].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator));
-                tmpendpos.Z = Convert.ToDouble(temarrstr[6].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator));
+                tmpendpos.X = Convert.ToDouble(temarrstr[4].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
+                tmpendpos.Y = Convert.ToDouble(temarrstr[5].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
+                tmpendpos.Z = Convert.ToDouble(temarrstr[6].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
 
                 tmplistboneobj.Add(new Bone(temarrstr[0], tmpstartpos, tmpendpos, vertcount));
             }

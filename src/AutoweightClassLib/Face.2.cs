@@ -87,7 +87,7 @@ namespace AutoweightClassLib
         public static Face[] getAllFaces(string infilename, Vertex[] inarrverts)
 	    {
             List<Face> listTemp = new List<Face>();
-            StreamReader lineReader = new StreamReader(infilename);
+            using StreamReader lineReader = new StreamReader(infilename);
             string[] separators = { "[", ",", "]", ";" };
             string line;
             while ((line = lineReader.ReadLine()) != null)
@@ -96,9 +96,9 @@ namespace AutoweightClassLib
                 // Face ids and vertex ids are converted from 1-based file values to 0-based.
                 int faceID = (Convert.ToInt32(vals[0])-1);
                 Vector3D normal = new Vector3D();
-                normal.X = Convert.ToDouble(vals[1].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator));
-                normal.Y = Convert.ToDouble(vals[2].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator));
-                normal.Z = Convert.ToDouble(vals[3].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator));                
+                normal.X = Convert.ToDouble(vals[1].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
+                normal.Y = Convert.ToDouble(vals[2].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
+                normal.Z = Convert.ToDouble(vals[3].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));                
                 int vert1 = Convert.ToInt32(vals[4]);
                 int vert2 = Convert.ToInt32(vals[5]);
                 int vert3 = Convert.ToInt32(vals[6]);

@@ -124,7 +124,7 @@ namespace AutoweightClassLib
             // Read Face
             //---------------------------
             string s;
-            StreamReader faceReader = new StreamReader(infilename);
+            using StreamReader faceReader = new StreamReader(infilename);
             string[] splitarr = { ",", "<x_>", "<y_>", "<z_>" };
             while ((s = faceReader.ReadLine()) != null)
             {
@@ -136,9 +136,9 @@ namespace AutoweightClassLib
                 Vector3D tmpnorm = new Vector3D();
                 // The same decimal-separator substitution as in the bone and vertex readers, so a
                 // period in the file parses under the current culture.
-                tmpnorm.X = Convert.ToDouble(temstr[1].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator));
-                tmpnorm.Y = Convert.ToDouble(temstr[2].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator));
-                tmpnorm.Z = Convert.ToDouble(temstr[3].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator));
+                tmpnorm.X = Convert.ToDouble(temstr[1].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
+                tmpnorm.Y = Convert.ToDouble(temstr[2].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
+                tmpnorm.Z = Convert.ToDouble(temstr[3].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
 
                 int tmpV1 = Convert.ToInt32(temstr[4]);
                 int tmpV2 = Convert.ToInt32(temstr[5]);

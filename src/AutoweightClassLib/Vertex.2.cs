@@ -44,7 +44,7 @@ namespace AutoweightClassLib
         {
             int j = 0;
             List<Vertex> listTemp = new List<Vertex>();
-            StreamReader lineReader = new StreamReader(infilename);
+            using StreamReader lineReader = new StreamReader(infilename);
             string[] separators = { "[", ",", "]", ";" };
             string line;
             while ((line = lineReader.ReadLine()) != null)
@@ -52,7 +52,7 @@ namespace AutoweightClassLib
                 string[] vals = line.Split(separators, StringSplitOptions.RemoveEmptyEntries);
                 // The point is replaced by the culture's decimal separator so parsing uses the
                 // current culture.
-                Vertex temp = new Vertex(j, new Vector3D{X = Convert.ToDouble(vals[0].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator)), Y = Convert.ToDouble(vals[1].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator)), Z = Convert.ToDouble(vals[2].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator))});
+                Vertex temp = new Vertex(j, new Vector3D{X = Convert.ToDouble(vals[0].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)), Y = Convert.ToDouble(vals[1].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)), Z = Convert.ToDouble(vals[2].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator))});
                 listTemp.Add(temp);
                 j++;
             }

@@ -73,7 +73,7 @@ namespace AutoweightClassLib
 
             List<Vertex> templistvert = new List<Vertex>();
             string s;
-            StreamReader vertReader = new StreamReader(infilename);
+            using StreamReader vertReader = new StreamReader(infilename);
             string[] splitarr = { ",", "<x_>", "<y_>", "<z_>" };
             while ((s = vertReader.ReadLine()) != null)
             {
@@ -83,9 +83,9 @@ namespace AutoweightClassLib
                 temstr = s.Split(splitarr, StringSplitOptions.RemoveEmptyEntries);
 
                 Vector3D tmplinepos = new Vector3D();
-                tmplinepos.X = Convert.ToDouble(temstr[0].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator));
-                tmplinepos.Y = Convert.ToDouble(temstr[1].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator));
-                tmplinepos.Z = Convert.ToDouble(temstr[2].Replace(".", NumberFormatInfo.CurrentInfo.CurrencyDecimalSeparator));
+                tmplinepos.X = Convert.ToDouble(temstr[0].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
+                tmplinepos.Y = Convert.ToDouble(temstr[1].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
+                tmplinepos.Z = Convert.ToDouble(temstr[2].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
 
                 Vertex tmpvert = new Vertex(currvertid, tmplinepos);
                 templistvert.Add(tmpvert);

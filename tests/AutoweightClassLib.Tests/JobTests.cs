@@ -95,7 +95,8 @@ namespace AutoweightClassLib.Tests
         [Fact]
         public void ReadersBuildVerticesBonesAndFaces()
         {
-            Vertex[] verts = Vertex.getAllVerts(WriteFile("0,0,0", "1,0,0", "0,2.5,0"));
+            string vertfile = WriteFile("0,0,0", "1,0,0", "0,2.5,0"), badfile = WriteFile("0,0,0", "x");
+            Vertex[] verts = Vertex.getAllVerts(vertfile);
             Bone[] bones = Bone.getAllBones(WriteFile("Arm,0,1,0,0,2,0"), verts.Length);
             Face[] faces = Face.getAllFaces(WriteFile("5,0,0,1,1,2,3"), verts);
 
@@ -108,6 +109,11 @@ namespace AutoweightClassLib.Tests
             Assert.Equal(new Vector3D(0, 0, 1), faces[0].facenorm);
             Assert.Equal(new[] { 0, 1, 2 }, faces[0].arrvertsIdx);
             Assert.Equal(new[] { verts[0].vertpos, verts[1].vertpos, verts[2].vertpos }, faces[0].arrverts);
+
+            // The vertex reader closes its file, also when a line fails to parse.
+            Assert.Throws<System.FormatException>(() => Vertex.getAllVerts(badfile));
+            File.Open(vertfile, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+            File.Open(badfile, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
 
         [Fact]
