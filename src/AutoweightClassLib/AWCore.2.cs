@@ -45,9 +45,7 @@ namespace AutoweightClassLib
             TextWriter writer = new StreamWriter(namewNumber);
             foreach (var pair in dictboneverts)
             {
-                // pair.Value is a List, so ToString writes the list's type name rather than the
-                // vertex indices it holds.
-                writer.WriteLine(pair.Key.name.ToString() + ";" + pair.Value.ToString());
+                writer.WriteLine(pair.Key.name.ToString() + ";" + string.Join(",", pair.Value));
             }
             writer.Close();
             
@@ -257,23 +255,22 @@ namespace AutoweightClassLib
             byte[] data8 = new byte[8];
             byte[] data2 = new byte[2];
 
-            // A file length that is not a multiple of 14 leaves the final record partly filled
-            // from the previous one.
-            while (cursor < fs.Length)
+            // Only whole 14-byte records are read; a shorter tail is left out.
+            while (cursor + 14 <= fs.Length)
             {
-                fs.Read(data8, 0, 8);
+                fs.ReadExactly(data8, 0, 8);
                 ulong vertexID = BitConverter.ToUInt64(data8, 0);     
                 cursor += 8;
 
-                fs.Read(data2, 0, 2);
+                fs.ReadExactly(data2, 0, 2);
                 ushort red = BitConverter.ToUInt16(data2, 0);
                 cursor += 2;
 
-                fs.Read(data2, 0, 2);
+                fs.ReadExactly(data2, 0, 2);
                 ushort green = BitConverter.ToUInt16(data2, 0);
                 cursor += 2;
 
-                fs.Read(data2, 0, 2);
+                fs.ReadExactly(data2, 0, 2);
                 ushort blue = BitConverter.ToUInt16(data2, 0);
                 cursor += 2;
 

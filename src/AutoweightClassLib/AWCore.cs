@@ -518,24 +518,24 @@ namespace AutoweightClassLib
             byte[] buffer2 = new byte[2];
             // Each record is 14 bytes: an 8-byte unsigned index followed by 16-bit unsigned R, G
             // and B, decoded by BitConverter in the machine's byte order. tmpi counts the bytes
-            // consumed.
-            while (tmpi < reader.Length)
+            // consumed; only whole records are read, so a shorter tail is left out.
+            while (tmpi + 14 <= reader.Length)
             {
                 // Read index (8 bytes)
-                reader.Read(buffer8, 0, 8);
+                reader.ReadExactly(buffer8, 0, 8);
                 ulong index = BitConverter.ToUInt64(buffer8, 0);
                 tmpi += 8;
 
                 // Read R (2 bytes)
-                reader.Read(buffer2, 0, 2);
+                reader.ReadExactly(buffer2, 0, 2);
                 int red = (int)BitConverter.ToUInt16(buffer2, 0);
                 tmpi += 2;
                 // Read G (2 bytes)
-                reader.Read(buffer2, 0, 2);
+                reader.ReadExactly(buffer2, 0, 2);
                 int green = (int)BitConverter.ToUInt16(buffer2, 0);
                 tmpi += 2;
                 // Read B (2 bytes)
-                reader.Read(buffer2, 0, 2);
+                reader.ReadExactly(buffer2, 0, 2);
                 int blue = (int)BitConverter.ToUInt16(buffer2, 0);
                 tmpi += 2;
 
