@@ -157,7 +157,7 @@ namespace AutoweightClassLib
             TextWriter tw = new StreamWriter(outfile);
             foreach (var kvp in dictboneverts)
             {
-                tw.WriteLine(kvp.Key.name.ToString() + "," + string.Join(",", kvp.Value));
+                tw.WriteLine(kvp.Key.name + "," + string.Join(",", kvp.Value));
             }
 
             tw.Close();
@@ -179,18 +179,18 @@ namespace AutoweightClassLib
             return invectorPos + Vector3D.DotProduct(point - invectorPos, vector) * vector;
         }
         /// <summary>
-        /// Returns the signed distance of invectorPos from the plane through point with normal
-        /// vector. After normalization Length is 1, so the result is dot(vector, invectorPos -
-        /// point). E.g. a plane at the origin with normal (1,0,0) and invectorPos (-2,5,0) give -2.
+        /// Returns the signed distance of vertpos from the plane through planepos with normal
+        /// planenorm. After normalization Length is 1, so the result is dot(planenorm, vertpos -
+        /// planepos). E.g. a plane at the origin with normal (1,0,0) and vertpos (-2,5,0) give -2.
         /// Positive values lie on the side the normal points to.
         /// </summary>
-        private double getLengthFromPointToVector(Vector3D point, Vector3D vector, Vector3D invectorPos)
+        private double getPointPlaneDistance(Vector3D planepos, Vector3D planenorm, Vector3D vertpos)
         {
-            vector.Normalize();
+            planenorm.Normalize();
 
-            Vector3D dist = point - invectorPos;
+            Vector3D dist = planepos - vertpos;
 
-            return (-Vector3D.DotProduct(vector, dist) / vector.Length);
+            return (-Vector3D.DotProduct(planenorm, dist) / planenorm.Length);
         }
 
 
@@ -306,7 +306,7 @@ namespace AutoweightClassLib
             int j, k;
             Bone tmpBone;
 
-            int indexVoxel;
+            int vertindex;
             double lasttmpdist;
             
             // Create array size of NumOfVerts
@@ -322,8 +322,7 @@ namespace AutoweightClassLib
                     // Distance is measured to the bone's midpoint, not to the segment. E.g. a bone
                     // from (0,0,0) to (0,2,0) has midpoint (0,1,0), so vertices at (0,1,3) and
                     // (0,4,0) both get 3.
-                    double length2Dto3D = ((this.ArrBones[j].boneendpos + this.ArrBones[j].bonestartpos) / 2.0 - this.ArrVertices[k].vertpos).Length;
-                    this.ArrBones[j].arrdistboneverts[k] = length2Dto3D;
+                    this.ArrBones[j].arrdistboneverts[k] = ((this.ArrBones[j].boneendpos + this.ArrBones[j].bonestartpos) / 2.0 - this.ArrVertices[k].vertpos).Length;
                 }
             }
 
@@ -335,7 +334,7 @@ namespace AutoweightClassLib
                 // result.
                 lasttmpdist = Double.MaxValue;
                 tmpBone = null;
-                indexVoxel = -1;
+                vertindex = -1;
 
                 // Loop through all arrdistboneverts and find the closet one (which represent the closet bone) to all verts
                 foreach (Bone tmpsinglebone in this.ArrBones)
@@ -343,15 +342,15 @@ namespace AutoweightClassLib
                     if (tmpsinglebone.arrdistboneverts[k] < lasttmpdist)
                     {
                         tmpBone = tmpsinglebone;
-                        // indexVoxel only records that some bone was found; once set it always
+                        // vertindex only records that some bone was found; once set it always
                         // equals k.
-                        indexVoxel = k;
+                        vertindex = k;
                         lasttmpdist = tmpsinglebone.arrdistboneverts[k];
                     }
                 }
 
                 // Create lists of verts based on each bone, that's the goal that we want to accomplish.
-                if (tmpBone != null && indexVoxel != -1)
+                if (tmpBone != null && vertindex != -1)
                 {
                     if (!tempListBoneVerts.ContainsKey(tmpBone))
                     {
@@ -360,7 +359,7 @@ namespace AutoweightClassLib
 
                     // Stored 1-based, so the first vertex in ArrVertices is reported as 1; each
                     // vertex number lands in at most one bone's list.
-                    tempListBoneVerts[tmpBone].Add(indexVoxel + 1);
+                    tempListBoneVerts[tmpBone].Add(vertindex + 1);
                 }
             }
             return tempListBoneVerts;
@@ -435,9 +434,9 @@ namespace AutoweightClassLib
             for (i = 0; i < arrregpos.Length; i++ )
             {
                 // Each position needs at least three entries, read as x, y, z.
-                Vector3D tmpMinPosition = new Vector3D( arrregpos[i][0], arrregpos[i][1], arrregpos[i][2] );
-                double closetst = Double.MaxValue;
-                double currtst = 0.0;
+                Vector3D tmpregpos = new Vector3D( arrregpos[i][0], arrregpos[i][1], arrregpos[i][2] );
+                double closestdist = Double.MaxValue;
+                double currdist = 0.0;
 
                 Bone thebone = null;
 
@@ -446,12 +445,12 @@ namespace AutoweightClassLib
                 {
                     // Squared distance to the bone midpoint orders bones the same way as plain
                     // distance without a square root; strict < keeps the earliest bone on ties.
-                    currtst = ( (setbones[j].bonestartpos + setbones[j].boneendpos) / 2.0 - tmpMinPosition).LengthSquared;
+                    currdist = ( (setbones[j].bonestartpos + setbones[j].boneendpos) / 2.0 - tmpregpos).LengthSquared;
 
                     //--- Compare and get the smallest ---
-                    if (currtst < closetst)
+                    if (currdist < closestdist)
                     {
-                        closetst = currtst;
+                        closestdist = currdist;
                         thebone = setbones[j];
                     }
                 }
@@ -461,7 +460,7 @@ namespace AutoweightClassLib
                     // FindIndex compares references, so the match is that exact bone object. E.g.
                     // with bones A, B, C, a first position nearest B gets 2; B is then removed,
                     // and a later position nearest C still gets 3.
-                    arrBoneIndex[i] = (int)Array.FindIndex(arrlistbones, x => x == thebone ) + 1;
+                    arrBoneIndex[i] = Array.FindIndex(arrlistbones, x => x == thebone ) + 1;
                     // Removing the bone makes assignment greedy in input order, so each bone goes
                     // to at most one position.
                     this.setbones.Remove(thebone);
@@ -493,7 +492,7 @@ namespace AutoweightClassLib
             }
 
 
-            int tmpi = 0;
+            int bytesread = 0;
             Dictionary<Tuple<int, int, int>, List<ulong>> tmpdict;
             // maxdist is the length of a colour difference of inthreshold in every channel, i.e.
             // inthreshold·√3 rounded to 5 places; e.g. 10 gives 17.32051. A negative threshold
@@ -517,27 +516,27 @@ namespace AutoweightClassLib
             byte[] buffer8 = new byte[8];
             byte[] buffer2 = new byte[2];
             // Each record is 14 bytes: an 8-byte unsigned index followed by 16-bit unsigned R, G
-            // and B, decoded by BitConverter in the machine's byte order. tmpi counts the bytes
-            // consumed; only whole records are read, so a shorter tail is left out.
-            while (tmpi + 14 <= reader.Length)
+            // and B, decoded by BitConverter in the machine's byte order. bytesread counts the
+            // bytes consumed; only whole records are read, so a shorter tail is left out.
+            while (bytesread + 14 <= reader.Length)
             {
                 // Read index (8 bytes)
                 reader.ReadExactly(buffer8, 0, 8);
                 ulong index = BitConverter.ToUInt64(buffer8, 0);
-                tmpi += 8;
+                bytesread += 8;
 
                 // Read R (2 bytes)
                 reader.ReadExactly(buffer2, 0, 2);
-                int red = (int)BitConverter.ToUInt16(buffer2, 0);
-                tmpi += 2;
+                int red = BitConverter.ToUInt16(buffer2, 0);
+                bytesread += 2;
                 // Read G (2 bytes)
                 reader.ReadExactly(buffer2, 0, 2);
-                int green = (int)BitConverter.ToUInt16(buffer2, 0);
-                tmpi += 2;
+                int green = BitConverter.ToUInt16(buffer2, 0);
+                bytesread += 2;
                 // Read B (2 bytes)
                 reader.ReadExactly(buffer2, 0, 2);
-                int blue = (int)BitConverter.ToUInt16(buffer2, 0);
-                tmpi += 2;
+                int blue = BitConverter.ToUInt16(buffer2, 0);
+                bytesread += 2;
 
 
                 Tuple<int, int, int> t = new Tuple<int, int, int>(red, green, blue);
@@ -558,9 +557,9 @@ namespace AutoweightClassLib
                         // Both sides are rounded to 5 places, so a difference of exactly
                         // inthreshold per channel is merged. E.g. with threshold 10, the distance
                         // from (100,0,0) to (110,10,10) and maxdist both come to 17.32051.
-                        double threshold = Math.Round((va - vb).Length, 5);
+                        double colordist = Math.Round((va - vb).Length, 5);
 
-                        if (threshold <= maxdist)
+                        if (colordist <= maxdist)
                         {
                             flag = true;
                             tmpdict[kvp.Key].Add(index);
@@ -657,7 +656,7 @@ namespace AutoweightClassLib
                 for (int i = tempverts.Count - 1; i > -1; i--)
                 {
                     // Check the length of vert and mirror plane. (exclude)
-                    double lengthplanevert = getLengthFromPointToVector(planePos, planeNorm, tempverts[i].vertpos);
+                    double lengthplanevert = getPointPlaneDistance(planePos, planeNorm, tempverts[i].vertpos);
 
                     // Vertices with a negative signed distance, on the side opposite the plane
                     // normal, are dropped, while vertices on the plane (0) stay. Iterating
