@@ -130,7 +130,7 @@ namespace AutoweightClassLib
         //--------------
         public List<Voxel> getAllBoneVoxels(Vector3D voxelcount, Vector3D voxelsize, Vector3D minpos)
         {
-            double f, tt;
+            double dist, sampleindex;
 
 
             List<Voxel> listbone = new List<Voxel>();
@@ -141,28 +141,27 @@ namespace AutoweightClassLib
 
 
            // Calculate voxel of 2 bone point, but not the bone vector
-            f = 0.0;
+            dist = 0.0;
             // The segment is sampled every half voxel diagonal, so several samples can map to the
             // same voxel, each added as a new Voxel.
             Vector3D tmpbonedirec = this.boneendpos - this.bonestartpos;
             double lengthtmpbonedirec = tmpbonedirec.Length;
             tmpbonedirec.Normalize();
-            tt = 0;
+            sampleindex = 0;
             // The loop tests the previous sample's distance, so one sample past the end point is
             // taken; with length 1 and step 0.4 the samples lie at 0, 0.4, 0.8 and 1.2. Samples
             // for which Voxel.isValidVoxel returns false are dropped.
-            while (f <= lengthtmpbonedirec)
+            while (dist <= lengthtmpbonedirec)
             {
-                f = tt * minlength;
-                Vector3D currpos = this.bonestartpos + f * tmpbonedirec;
+                dist = sampleindex * minlength;
+                Vector3D currpos = this.bonestartpos + dist * tmpbonedirec;
 
                 currvoxel = Voxel.getVoxelPosFromPointPos(currpos, voxelsize, minpos);
                 if (Voxel.isValidVoxel(currvoxel, voxelcount))
                 {
-                    Voxel invoxel = new Voxel(currvoxel);
-                    listbone.Add(invoxel);
+                    listbone.Add(new Voxel(currvoxel));
                 }
-                tt++;
+                sampleindex++;
             }
             return listbone;
         }
@@ -208,8 +207,7 @@ namespace AutoweightClassLib
                 tmplistboneobj.Add(new Bone(temarrstr[0], tmpstartpos, tmpendpos, vertcount));
             }
 
-            Bone[] tmparrbones = tmplistboneobj.ToArray();
-            return tmparrbones;
+            return tmplistboneobj.ToArray();
 
         }
 
@@ -237,18 +235,18 @@ namespace AutoweightClassLib
 
             for (i = 0; i < arrregpos.Length; i++)
             {
-                Vector3D tmpMinPosition = new Vector3D(arrregpos[i][0], arrregpos[i][1], arrregpos[i][2]);
-                double closetst = Double.MaxValue, currtst = 0.0;
+                Vector3D tmpregpos = new Vector3D(arrregpos[i][0], arrregpos[i][1], arrregpos[i][2]);
+                double closestdist = Double.MaxValue, currdist = 0.0;
                 var bonei = -1;
 
                 for (j = 0; j < inlistbones.Count; j++)
                 {
-                    currtst = ( (inlistbones[j].bonestartpos + inlistbones[j].boneendpos) / 2.0 - tmpMinPosition).Length;
+                    currdist = ( (inlistbones[j].bonestartpos + inlistbones[j].boneendpos) / 2.0 - tmpregpos).Length;
 
                     //--- Compare and get the smallest ---
-                    if (currtst < closetst)
+                    if (currdist < closestdist)
                     {
-                        closetst = currtst;
+                        closestdist = currdist;
                         bonei = j;
                     }
                 }

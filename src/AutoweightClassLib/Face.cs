@@ -146,12 +146,10 @@ namespace AutoweightClassLib
 
                 // Vertex numbers must lie between 1 and inarrverts.Length, otherwise the lookup
                 // throws IndexOutOfRangeException.
-                Face tmpface = new Face(currfacenum, tmpnorm, tmpV1 - 1, tmpV2 - 1, tmpV3 - 1, inarrverts[tmpV1 - 1].vertpos, inarrverts[tmpV2 - 1].vertpos, inarrverts[tmpV3 - 1].vertpos);
-                temlistface.Add(tmpface);
+                temlistface.Add(new Face(currfacenum, tmpnorm, tmpV1 - 1, tmpV2 - 1, tmpV3 - 1, inarrverts[tmpV1 - 1].vertpos, inarrverts[tmpV2 - 1].vertpos, inarrverts[tmpV3 - 1].vertpos));
             }
 
-            Face[] thefaces = temlistface.ToArray();
-            return thefaces;
+            return temlistface.ToArray();
         }
         #endregion
     }

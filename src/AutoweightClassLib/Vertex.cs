@@ -87,8 +87,7 @@ namespace AutoweightClassLib
                 tmplinepos.Y = Convert.ToDouble(temstr[1].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
                 tmplinepos.Z = Convert.ToDouble(temstr[2].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
 
-                Vertex tmpvert = new Vertex(currvertid, tmplinepos);
-                templistvert.Add(tmpvert);
+                templistvert.Add(new Vertex(currvertid, tmplinepos));
                 // Counting once per line keeps vertID equal to the vertex's index in the returned
                 // array; e.g. the third line gets id 2.
                 currvertid++;

@@ -45,12 +45,11 @@ namespace AutoweightClassLib
         public static Vector3D getVoxelPosFromPointPos(Vector3D pnt, Vector3D voxelsize, Vector3D minpos)
         {
             // Offsets are measured from the grid minimum, and each axis is cell-scaled separately.
-            Vector3D result = pnt - minpos;
+            Vector3D offset = pnt - minpos;
             // A point on a cell's upper face goes to the lower cell, and offsets of zero or below
             // clamp to 0. With size 2, offset 3 gives ceil(1.5)-1 = 1, offset 4 gives ceil(2)-1 =
             // 1, and offset 0 gives max(0, -1) = 0.
-            result = new Vector3D(Math.Max(0, Math.Ceiling(result.X/voxelsize.X)-1), Math.Max(0, Math.Ceiling(result.Y/voxelsize.Y)-1), Math.Max(0, Math.Ceiling(result.Z/voxelsize.Z)-1));
-	        return result;
+            return new Vector3D(Math.Max(0, Math.Ceiling(offset.X/voxelsize.X)-1), Math.Max(0, Math.Ceiling(offset.Y/voxelsize.Y)-1), Math.Max(0, Math.Ceiling(offset.Z/voxelsize.Z)-1));
         }
 
         public static Vector3D[] getVoxelBBFromFace(Face face, Vector3D voxelsize, Vector3D minpos)
@@ -73,8 +72,7 @@ namespace AutoweightClassLib
 		        if(vvox.Z < minbb.Z)	minbb.Z = vvox.Z;
 		        if(vvox.Z > maxbb.Z)	maxbb.Z = vvox.Z;
 	        }
-	        Vector3D[] bb = {minbb, maxbb};
-            return bb;
+            return new[] {minbb, maxbb};
         }
 
         public static double getPointPlaneDistance(Vector3D planepoint, Vector3D planenormal, Vector3D pd)
@@ -87,7 +85,7 @@ namespace AutoweightClassLib
 	        // The result is positive on the side the normal points to. With the plane at the
 	        // origin, normal (0,0,2) and point (0,0,3), temppoint is (0,0,-3), the dot product is
 	        // -3 and the result is 3.
-	        return -(Vector3D.DotProduct(planenormal, temppoint)/(double)(planenormal.Length));
+	        return -(Vector3D.DotProduct(planenormal, temppoint)/planenormal.Length);
         }
 
         public static Boolean isValidVoxel(Vector3D pnt, Vector3D voxelcount)
