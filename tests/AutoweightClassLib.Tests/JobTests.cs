@@ -6,7 +6,7 @@ using Xunit;
 
 namespace AutoweightClassLib.Tests
 {
-    /// <summary>One short test for each job in shared/JOBS.md (but the DorviNor types).</summary>
+    /// <summary>One short test for each job the library offers; the DorviNor types have no behaviour to test.</summary>
     public class JobTests
     {
         /// <summary>Writes the lines to a new temporary file and returns its path.</summary>
