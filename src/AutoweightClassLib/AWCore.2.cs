@@ -45,7 +45,7 @@ namespace AutoweightClassLib
             TextWriter writer = new StreamWriter(namewNumber);
             foreach (var pair in dictboneverts)
             {
-                writer.WriteLine(pair.Key.name.ToString() + ";" + string.Join(",", pair.Value));
+                writer.WriteLine(pair.Key.name + ";" + string.Join(",", pair.Value));
             }
             writer.Close();
             
@@ -54,31 +54,19 @@ namespace AutoweightClassLib
 
         private Vector3D project(Vector3D pos, Vector3D norm, Vector3D objpivot)
         {            
-            Vector3D temp;
-            temp = norm;
-            temp.Normalize();                                  
-            Vector3D result;
+            norm.Normalize();
             // Returns the pivot moved along the unit normal by the projected offset; with pos
             // (3,4,0), pivot at the origin and norm (0,0,2) the result is (0,0,0).
-            result = objpivot + Vector3D.DotProduct(pos - objpivot, temp)*temp;
-            return result;
+            return objpivot + Vector3D.DotProduct(pos - objpivot, norm)*norm;
         }
 
         private double planeDist(Vector3D pos, Vector3D norm, Vector3D objpivot)
         {
-            Vector3D temp;
-            temp = norm;
-            temp.Normalize();
-            Vector3D tempObj;
-            tempObj = pos - objpivot;
-            double result;
-            // temp is already unit length, so the division by its Length leaves the value
-            // unchanged apart from rounding.
-            result = Vector3D.DotProduct(temp, tempObj) / temp.Length;
-            // The sign is flipped, so points on the side the normal points to give a negative
-            // distance.
-            result = result * (-1);
-            return result;
+            norm.Normalize();
+            // norm is already unit length, so the division by its Length leaves the value
+            // unchanged apart from rounding. The sign is flipped, so points on the side the
+            // normal points to give a negative distance.
+            return -(Vector3D.DotProduct(norm, pos - objpivot) / norm.Length);
         }
 
         public void startCalculation()
@@ -342,7 +330,7 @@ namespace AutoweightClassLib
                         Vertex firstvertex = newlist.Find(pred);
                         newlist.Remove(firstvertex);
                     }
-                    catch (ArgumentNullException e)
+                    catch (ArgumentNullException)
                     { }
                 }
             } //alle Vertexe, die in Regionen sind, aus Liste entfernen.

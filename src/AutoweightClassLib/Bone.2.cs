@@ -83,20 +83,19 @@ namespace AutoweightClassLib
             // Steps by half the voxel diagonal so consecutive samples cannot skip a voxel along
             // the bone.
             double offset = voxelsize.Length / 2;            
-            double percent = 0;
+            double distance = 0;
             Vector3D Norm = this.boneendpos - this.bonestartpos;
             double Length = Norm.Length;
             Norm.Normalize();
-            // percent is checked before it is updated, so one sample can lie past the bone end;
+            // distance is checked before it is updated, so one sample can lie past the bone end;
             // voxels outside the grid are dropped by isValidVoxel.
-            for (double i = 0; percent <= Length; i++ )
+            for (double i = 0; distance <= Length; i++ )
             {
-                percent = i * offset;
-                Vector3D pos = Voxel.getVoxelPosFromPointPos((this.bonestartpos + (percent*Norm)), voxelsize, minpos);
+                distance = i * offset;
+                Vector3D pos = Voxel.getVoxelPosFromPointPos((this.bonestartpos + (distance*Norm)), voxelsize, minpos);
                 if (Voxel.isValidVoxel(pos, voxelcount))
                 {
-                    Voxel tempvoxel = new Voxel(pos);
-                    inlistvoxel.Add(tempvoxel);
+                    inlistvoxel.Add(new Voxel(pos));
                 }
             }                        
             return inlistvoxel;

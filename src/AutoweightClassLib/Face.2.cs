@@ -103,8 +103,7 @@ namespace AutoweightClassLib
                 int vert2 = Convert.ToInt32(vals[5]);
                 int vert3 = Convert.ToInt32(vals[6]);
                 // A vertex id of 0 or above inarrverts.Length throws.
-                Face temp = new Face(faceID, normal, vert1-1, vert2 - 1, vert3 - 1, inarrverts[vert1-1].vertpos, inarrverts[vert2-1].vertpos, inarrverts[vert3-1].vertpos);
-                listTemp.Add(temp);                
+                listTemp.Add(new Face(faceID, normal, vert1-1, vert2 - 1, vert3 - 1, inarrverts[vert1-1].vertpos, inarrverts[vert2-1].vertpos, inarrverts[vert3-1].vertpos));
             }                       
             return listTemp.ToArray();
 	    }

@@ -52,8 +52,7 @@ namespace AutoweightClassLib
                 string[] vals = line.Split(separators, StringSplitOptions.RemoveEmptyEntries);
                 // The point is replaced by the culture's decimal separator so parsing uses the
                 // current culture.
-                Vertex temp = new Vertex(j, new Vector3D{X = Convert.ToDouble(vals[0].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)), Y = Convert.ToDouble(vals[1].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)), Z = Convert.ToDouble(vals[2].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator))});
-                listTemp.Add(temp);
+                listTemp.Add(new Vertex(j, new Vector3D{X = Convert.ToDouble(vals[0].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)), Y = Convert.ToDouble(vals[1].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator)), Z = Convert.ToDouble(vals[2].Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator))}));
                 j++;
             }
             return listTemp.ToArray();

@@ -115,8 +115,7 @@ namespace AutoweightClassLib
             // point exactly on a boundary falls in the lower cell. Example: size 2, offset 4 gives
             // 1, offset 4.1 gives 2. Offsets at or below zero clamp to cell 0; nothing clamps the
             // upper end, so check results with isValidVoxel.
-            offset = new Vector3D(Math.Max(0.0, Math.Ceiling(offset.X / voxelsize.X) - 1.0), Math.Max(0.0, Math.Ceiling(offset.Y / voxelsize.Y) - 1.0), Math.Max(0.0, Math.Ceiling(offset.Z / voxelsize.Z) - 1.0));
-            return offset;
+            return new Vector3D(Math.Max(0.0, Math.Ceiling(offset.X / voxelsize.X) - 1.0), Math.Max(0.0, Math.Ceiling(offset.Y / voxelsize.Y) - 1.0), Math.Max(0.0, Math.Ceiling(offset.Z / voxelsize.Z) - 1.0));
         }
 
         /// <summary>
@@ -134,10 +133,9 @@ namespace AutoweightClassLib
             // Start at the extremes so the first vertex sets both bounds.
             Vector3D minVoxel = new Vector3D(double.MaxValue, double.MaxValue, double.MaxValue);
             Vector3D maxVoxel = new Vector3D(double.MinValue, double.MinValue, double.MinValue);
-            Vector3D[] positions = voxelPositions;
-            for (int j = 0; j < positions.Length; j++)
+            for (int j = 0; j < voxelPositions.Length; j++)
             {
-                Vector3D voxel = positions[j];
+                Vector3D voxel = voxelPositions[j];
                 if (voxel.X < minVoxel.X)
                 {
                     minVoxel.X = voxel.X;
@@ -176,11 +174,9 @@ namespace AutoweightClassLib
             // unchanged. A zero normal yields NaN.
             planenormal.Normalize();
             Vector3D v = planepoint - pd;
-            double num = Vector3D.DotProduct(planenormal, v);
-            double length = planenormal.Length;
             // Signed distance: positive when pd lies on the side the normal points to. Example:
             // plane point (0,0,0), normal (0,0,2), pd (0,0,3) gives 3.
-            return -(num / length);
+            return -(Vector3D.DotProduct(planenormal, v) / planenormal.Length);
         }
         /// <summary>
         /// Indices are inclusive from 0 to count - 1 on every axis; fractional indices inside that
